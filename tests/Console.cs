@@ -1,0 +1,30 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace StereoStudio.Tests
+{
+    /// <summary>
+    /// Standard input and output for the Guide stand-in: a line is read only once a test gives it.
+    /// </summary>
+    public class Terminal : TextReader
+    {
+        readonly BlockingCollection<string> lines = new BlockingCollection<string>();
+        readonly StringWriter output = new StringWriter();
+
+        public Terminal()
+        {
+            Console.SetIn(this);
+            Console.SetOut(output);
+        }
+
+        public void Answer(string line) { lines.Add(line); }
+
+        public string Output { get { return output.ToString(); } }
+
+        public override string ReadLine() { return lines.Take(); }
+    }
+}

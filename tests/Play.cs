@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+
+namespace StereoStudio.Tests
+{
+    /// <summary>
+    /// Runs the game as the stand-in start makes it, one step of the test each frame after the
+    /// game has drawn, and exits when the steps are done. Keys come as SDL key events and the pad
+    /// is the controller stand-in.
+    /// </summary>
+    public sealed class Play : DrawableGameComponent
+    {
+        [DllImport("libSDL2-2.0.so.0")] static extern int SDL_PushEvent(byte[] sdlEvent);
+
+        readonly Queue<Action> steps = new Queue<Action>();
+        public readonly StereoStudio Studio;
+        public readonly VirtualGamePad Pad;
+
+        public Play() : base(StandInStart.Create())
+        {
+            Studio = (StereoStudio)Game;
+            Pad = Studio.Components.OfType<VirtualGamePad>().Single();
+            Studio.Components.Add(this);
+        }
+
+        public Play Then(Action step) { steps.Enqueue(step); return this; }
+
+        public Play Wait(int frames)
+        {
+            for (int i = 0; i < frames; i++)
+                Then(() => { });
+            return this;
+        }
+
+        /// <summary>Down in one frame, up in the next: the game acts on the release.</summary>
+        public Play Key(Keys key) { return Then(() => Push(key, true)).Then(() => Push(key, false)); }
+
+        public Play Button(Buttons button) { return Then(() => Pad.Set(button, true)).Then(() => Pad.Set(button, false)); }
+
+        /// <summary>From the start screen to the menu with the pad's Start.</summary>
+        public Play ToMenu() { return Button(Buttons.Start).Wait(1); }
+
+        /// <summary>Runs the game; false when it exited before its steps were done.</summary>
+        public bool Run()
+        {
+            try { Studio.Run(); }
+            finally
+            {
+                Studio.Dispose();
+                // MonoGame deletes a disposed game's GL context in the next game's loop, after its
+                // display is closed; the tests' next game must not.
+                ((List<IntPtr>)typeof(GraphicsDevice).GetField("_disposeContexts", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+            }
+            return steps.Count == 0;
+        }
+
+        public override void Draw(GameTime gameTime)
+        {
+            if (steps.Count > 0)
+                steps.Dequeue()();
+            else
+                Studio.Exit();
+        }
+
+        /// <summary>What Draw and Update use: a private field of the game.</summary>
+        public T Get<T>(string field)
+        {
+            return (T)typeof(StereoStudio).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Studio);
+        }
+
+        public Color Pixel()
+        {
+            Color[] pixel = new Color[1];
+            Point centre = GraphicsDevice.Viewport.Bounds.Center;
+            GraphicsDevice.GetBackBufferData(new Rectangle(centre.X, centre.Y, 1, 1), pixel, 0, 1);
+            return pixel[0];
+        }
+
+        static void Push(Keys key, bool down)
+        {
+            byte[] sdlEvent = new byte[56];
+            BitConverter.GetBytes(down ? 0x300 : 0x301).CopyTo(sdlEvent, 0);
+            sdlEvent[12] = (byte)(down ? 1 : 0);
+            BitConverter.GetBytes(Sym(key)).CopyTo(sdlEvent, 20);
+            SDL_PushEvent(sdlEvent);
+        }
+
+        static int Sym(Keys key)
+        {
+            switch (key)
+            {
+                case Keys.Enter: return 13;
+                case Keys.Back: return 8;
+                case Keys.Right: return 0x4000004F;
+                case Keys.Left: return 0x40000050;
+                case Keys.Down: return 0x40000051;
+                case Keys.Up: return 0x40000052;
+                default: return (int)key + 32; // the letters
+            }
+        }
+    }
+}
