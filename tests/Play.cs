@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
@@ -27,6 +28,7 @@ namespace StereoStudio.Tests
             Studio = (StereoStudio)Game;
             Pad = Studio.Components.OfType<VirtualGamePad>().Single();
             Studio.Components.Add(this);
+            Wait(1); // the whole window is drawn from the second frame on (the stand-in's DisplayRefresh)
         }
 
         public Play Then(Action step) { steps.Enqueue(step); return this; }
@@ -56,6 +58,9 @@ namespace StereoStudio.Tests
                 // MonoGame deletes a disposed game's GL context in the next game's loop, after its
                 // display is closed; the tests' next game must not.
                 ((List<IntPtr>)typeof(GraphicsDevice).GetField("_disposeContexts", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+                // It also closes the sound device for good; the next game opens it anew.
+                FieldInfo sound = typeof(SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static);
+                sound.SetValue(null, Enum.ToObject(sound.FieldType, 0));
             }
             return steps.Count == 0;
         }
@@ -68,12 +73,16 @@ namespace StereoStudio.Tests
                 Studio.Exit();
         }
 
-        /// <summary>What Draw and Update use: a private field of the game.</summary>
-        public T Get<T>(string field)
+        /// <summary>What Draw and Update use: a field of the game, or a field's field ("models.cindex").</summary>
+        public T Get<T>(string path)
         {
-            return (T)typeof(StereoStudio).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Studio);
+            object value = Studio;
+            foreach (string field in path.Split('.'))
+                value = value.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(value);
+            return (T)value;
         }
 
+        /// <summary>The centre of what the game drew this frame.</summary>
         public Color Pixel()
         {
             Color[] pixel = new Color[1];
