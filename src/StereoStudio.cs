@@ -205,6 +205,7 @@ namespace StereoStudio
                     break;
                 case State.Models:
                     models.Update(cgstate);
+                    models.Update(ckstate);
                     UpdateCameraZoom();
                     break;
                 case State.Credits:
@@ -573,7 +574,7 @@ namespace StereoStudio
             {
                 ShowControls();
             }
-            if (cgstate.Buttons.Y == ButtonState.Released)
+            if (ckstate.IsKeyUp(Keys.Y) && cgstate.Buttons.Y == ButtonState.Released)
             { 
                 HideControls();
             }

@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
@@ -41,12 +42,20 @@ namespace StereoStudio.Tests
         }
 
         /// <summary>Down in one frame, up in the next: the game acts on the release.</summary>
-        public Play Key(Keys key) { return Then(() => Push(key, true)).Then(() => Push(key, false)); }
+        public Play Key(Keys key) { return Then(() => Press(key, true)).Then(() => Press(key, false)); }
 
         public Play Button(Buttons button) { return Then(() => Pad.Set(button, true)).Then(() => Pad.Set(button, false)); }
 
         /// <summary>From the start screen to the menu with the pad's Start.</summary>
         public Play ToMenu() { return Button(Buttons.Start).Wait(1); }
+
+        /// <summary>From the start screen through the menu's Start and the controls screen to the models.</summary>
+        public Play ToModels() { return ToMenu().Key(Keys.Enter).Key(Keys.Enter); }
+
+        /// <summary>Holds a key for some frames.</summary>
+        public Play Hold(Keys key, int frames) { return Then(() => Press(key, true)).Wait(frames).Then(() => Press(key, false)); }
+
+        public Play Hold(Buttons button, int frames) { return Then(() => Pad.Set(button, true)).Wait(frames).Then(() => Pad.Set(button, false)); }
 
         /// <summary>Runs the game; false when it exited before its steps were done.</summary>
         public bool Run()
@@ -54,6 +63,8 @@ namespace StereoStudio.Tests
             try { Studio.Run(); }
             finally
             {
+                Guide.IsTrialMode = true;
+                Gamer.SignedIn.Clear();
                 Studio.Dispose();
                 // MonoGame deletes a disposed game's GL context in the next game's loop, after its
                 // display is closed; the tests' next game must not.
@@ -91,7 +102,7 @@ namespace StereoStudio.Tests
             return pixel[0];
         }
 
-        static void Push(Keys key, bool down)
+        public void Press(Keys key, bool down)
         {
             byte[] sdlEvent = new byte[56];
             BitConverter.GetBytes(down ? 0x300 : 0x301).CopyTo(sdlEvent, 0);
