@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Threading;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -24,6 +25,12 @@ namespace StereoStudio.Tests
         public void Answer(string line) { lines.Add(line); }
 
         public string Output { get { return output.ToString(); } }
+
+        /// <summary>Waits until the game, on its thread or the Guide's, has printed the text.</summary>
+        public void WaitFor(string text)
+        {
+            Assert.True(SpinWait.SpinUntil(() => Output.Contains(text), 5000), Output);
+        }
 
         public override string ReadLine() { return lines.Take(); }
     }

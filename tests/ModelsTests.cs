@@ -1,4 +1,3 @@
-using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.GamerServices;
@@ -10,11 +9,6 @@ namespace StereoStudio.Tests
     public class ModelsTests
     {
         readonly Terminal terminal = new Terminal();
-
-        void WaitForBox(string text)
-        {
-            Assert.True(System.Threading.SpinWait.SpinUntil(() => Guide.IsVisible && terminal.Output.Contains(text), 5000), terminal.Output);
-        }
 
         [Fact]
         public void TheTrialStopsAtTheThirdModelAndOffersThePurchase()
@@ -28,7 +22,7 @@ namespace StereoStudio.Tests
                 .Then(() =>
                 {
                     Assert.Equal(2, play.Get<int>("models.cindex"));
-                    WaitForBox("The demo version only features 3 models.");
+                    terminal.WaitFor("The demo version only features 3 models.");
                     terminal.Answer("2"); // Continue
                 })
                 .Key(Keys.Back).Button(Buttons.B)
@@ -37,7 +31,7 @@ namespace StereoStudio.Tests
                 .Then(() =>
                 {
                     Assert.Equal(0, play.Get<int>("models.cindex"));
-                    WaitForBox("The demo version only features 3 models.");
+                    terminal.WaitFor("2. Continue\nInformation\nThe demo version"); // the second offer
                     terminal.Answer("");
                 })
                 .Then(() => Assert.True(System.Threading.SpinWait.SpinUntil(() => !Guide.IsVisible, 5000)));

@@ -1,4 +1,3 @@
-using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -10,11 +9,6 @@ namespace StereoStudio.Tests
     {
         readonly Terminal terminal = new Terminal();
 
-        void WaitFor(string text)
-        {
-            Assert.True(SpinWait.SpinUntil(() => terminal.Output.Contains(text), 5000), terminal.Output);
-        }
-
         [Fact]
         public void WithNoSignedInGamerPurchaseOffersSignInWhichFindsNoProfile()
         {
@@ -23,9 +17,9 @@ namespace StereoStudio.Tests
                 .Key(Keys.Down).Key(Keys.Enter)
                 .Then(() =>
                 {
-                    WaitFor("1. Sign-In\n2. Cancel");
+                    terminal.WaitFor("1. Sign-In\n2. Cancel");
                     terminal.Answer("1");
-                    WaitFor("Sign-in: no profiles exist here");
+                    terminal.WaitFor("Sign-in: no profiles exist here");
                     Assert.True(Guide.IsTrialMode);
                 });
             Assert.True(play.Run());
@@ -40,9 +34,9 @@ namespace StereoStudio.Tests
                 .Key(Keys.Back)
                 .Then(() =>
                 {
-                    WaitFor("1. Purchase\n2. Continue");
+                    terminal.WaitFor("1. Purchase\n2. Continue");
                     terminal.Answer("1");
-                    WaitFor("Marketplace: the store sells nothing here");
+                    terminal.WaitFor("Marketplace: the store sells nothing here");
                     Assert.True(Guide.IsTrialMode);
                     Assert.DoesNotContain("Sign-In", terminal.Output);
                 });
