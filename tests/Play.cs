@@ -42,9 +42,9 @@ namespace StereoStudio.Tests
         }
 
         /// <summary>Down in one frame, up in the next: the game acts on the release.</summary>
-        public Play Key(Keys key) { return Then(() => Press(key, true)).Then(() => Press(key, false)); }
+        public Play Key(Keys key) { return Hold(key, 0); }
 
-        public Play Button(Buttons button) { return Then(() => Pad.Set(button, true)).Then(() => Pad.Set(button, false)); }
+        public Play Button(Buttons button) { return Hold(button, 0); }
 
         /// <summary>From the start screen to the menu with the pad's Start.</summary>
         public Play ToMenu() { return Button(Buttons.Start).Wait(1); }
