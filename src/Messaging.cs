@@ -69,12 +69,12 @@ namespace StereoStudio
     {
       if (message != null && !message.Equals(""))
       {
-        // The options and cancel callback are stored before the visibility check, so a call made
-        // while a box is open still replaces the callbacks the open box will run.
-        moptions = options;
-        mcancel = cancel;
+        // The options and cancel callback are stored only when this box opens, so a call made
+        // while a box is open leaves the callbacks the open box will run.
         if (!Guide.IsVisible)
         {
+          moptions = options;
+          mcancel = cancel;
           if (message.Length > 255)
           {
             message = message.Substring(0, 255);

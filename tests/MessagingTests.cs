@@ -25,6 +25,9 @@ namespace StereoStudio.Tests
         {
             Messaging.Show(MessageBoxIcon.Warning, "Buy it?", Options(), () => { chosen = "cancel"; called.Set(); });
             Assert.True(Guide.IsVisible);
+            // A box asked for while this one is open is not shown and must not take over its answer.
+            Messaging.Show(MessageBoxIcon.None, "Buy it now?", new List<MessagingOption>
+                { new MessagingOption("Later", null), new MessagingOption("Now", () => { chosen = "Now"; called.Set(); }) }, null);
             terminal.Answer("2");
             Assert.True(called.Wait(5000));
             Assert.Equal("Continue", chosen);
