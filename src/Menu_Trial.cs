@@ -19,11 +19,11 @@ namespace StereoStudio
     /// transform from its stored original every frame, so rotations do not build up.
     /// </summary>
     ModelBone startText;
-    ModelBone avatarText;
+    ModelBone purchaseText;
     ModelBone creditsText;
     ModelBone exitText;
     Matrix startTextTransform;
-    Matrix avatarTextTransform;
+    Matrix purchaseTextTransform;
     Matrix creditsTextTransform;
     Matrix exitTextTransform;
     Matrix[] boneTransforms;
@@ -108,12 +108,11 @@ namespace StereoStudio
     {
       menu = content.Load<Model>("Menu_Trial");
       startText = menu.Bones["Start"];
-      // The bone named Purchase is held in the avatarText field.
-      avatarText = menu.Bones["Purchase"];
+      purchaseText = menu.Bones["Purchase"];
       creditsText = menu.Bones["Credits"];
       exitText = menu.Bones["Exit"];
       startTextTransform = startText.Transform;
-      avatarTextTransform = avatarText.Transform;
+      purchaseTextTransform = purchaseText.Transform;
       creditsTextTransform = creditsText.Transform;
       exitTextTransform = exitText.Transform;
       // Sized to the bone count so that CopyAbsoluteBoneTransformsTo can fill one matrix per bone.
@@ -141,7 +140,7 @@ namespace StereoStudio
         startText.Transform = startRotation * startTextTransform;
 
         // Purchase
-        avatarText.Transform = purchaseRotation * avatarTextTransform;
+        purchaseText.Transform = purchaseRotation * purchaseTextTransform;
 
         // Credits
         creditsText.Transform = creditsRotation * creditsTextTransform;
