@@ -85,15 +85,15 @@ namespace StereoStudio
                 // absolute transforms.
                 credits.Root.Transform = world;
 
-                Matrix circleD = Matrix.CreateRotationY(circlePositionValue);
-                Matrix TEXTD = Matrix.CreateRotationY(TextBPositionValue);
-                Matrix Effects = Matrix.CreateRotationY(TextReactionPositionValue);
+                Matrix circleRotation = Matrix.CreateRotationY(circlePositionValue);
+                Matrix textBRotation = Matrix.CreateRotationY(TextBPositionValue);
+                Matrix textReactionRotation = Matrix.CreateRotationY(TextReactionPositionValue);
 
                 // Rotation first, then the bind pose, so each part turns about its own local Y
                 // axis.
-                circle.Transform = circleD * circleTransform;
-                TextB.Transform = TEXTD * TextBTransform;
-                TextReaction.Transform = Effects * TextReactionTransform;
+                circle.Transform = circleRotation * circleTransform;
+                TextB.Transform = textBRotation * TextBTransform;
+                TextReaction.Transform = textReactionRotation * TextReactionTransform;
 
                 credits.CopyAbsoluteBoneTransformsTo(boneTransforms);
 
