@@ -24,11 +24,11 @@ namespace StereoStudio
         bool inited;
         bool played;
         bool purchased;
-        bool fcontrols;
+        bool controlsShown;
         bool scontrols;
         long clock;
-        long watch1;
-        long watch2;
+        long lastStereoToggle;
+        long lastMusicToggle;
 
         Soundbox soundbox;
         SpriteBatch batch;
@@ -56,11 +56,11 @@ namespace StereoStudio
         Menu_Trial menu_trial;
         Models models;
         Credits credits;
-        Vector2 telemetry;
+        Vector2 stereoSettings;
 
         float cameraArc;
         float cameraRotation;
-        float cameraDistance = 2000;
+        float cameraDistance = CameraDefaultDistance;
         bool stereo = true;
         bool ismusic;
         Color bcolor = Color.Gray;
@@ -80,7 +80,7 @@ namespace StereoStudio
             soundbox = new Soundbox(Content);
             menu_trial = new Menu_Trial();
             menu_full = new Menu_Full();
-            telemetry = new Vector2(30f, 0.9f);
+            stereoSettings = new Vector2(30f, 0.9f);
             credits = new Credits();
         }
 
@@ -89,7 +89,7 @@ namespace StereoStudio
             device = graphics.GraphicsDevice;
             batch = new SpriteBatch(GraphicsDevice);
             effect = Content.Load<Effect>("Anaglyph");
-            effect.Parameters["Intensity"].SetValue(telemetry.Y);
+            effect.Parameters["Intensity"].SetValue(stereoSettings.Y);
             effect.Parameters["Saturation"].SetValue(1);
             effect.Parameters["Brightness"].SetValue(1);
             introscreen = Content.Load<Texture2D>("images/startscreen");
@@ -116,9 +116,10 @@ namespace StereoStudio
 
         protected override void Update(GameTime time)
         {
-            // The tick counter drives the X and left-shoulder debounce windows; on wrap watch1 is
-            // cleared so the X toggle is not locked out, while watch2 is left as is.
-            if (clock >= long.MaxValue - 1) { clock = 0; watch1 = 0; }
+            // The tick counter drives the X and left-shoulder debounce windows; on wrap
+            // lastStereoToggle is cleared so the X toggle is not locked out, while lastMusicToggle
+            // is left as is.
+            if (clock >= long.MaxValue - 1) { clock = 0; lastStereoToggle = 0; }
             else { clock++; }
 
             // On the start screen no controller has been chosen yet, so input is not polled and
@@ -289,7 +290,7 @@ namespace StereoStudio
                 GraphicsDevice.BlendState = BlendState.AlphaBlend;
                 GraphicsDevice.DepthStencilState = DepthStencilState.Default;
                 GraphicsDevice.SamplerStates[0] = SamplerState.LinearWrap;
-                DrawScene(time, telemetry.X);
+                DrawScene(time, stereoSettings.X);
 
                 GraphicsDevice.SetRenderTarget(null);
                 GraphicsDevice.Clear(bcolor);
@@ -299,7 +300,7 @@ namespace StereoStudio
                 GraphicsDevice.BlendState = BlendState.AlphaBlend;
                 GraphicsDevice.DepthStencilState = DepthStencilState.Default;
                 GraphicsDevice.SamplerStates[0] = SamplerState.LinearWrap;
-                DrawScene(time, -telemetry.X);
+                DrawScene(time, -stereoSettings.X);
                 
                 GraphicsDevice.SetRenderTarget(null);
                 GraphicsDevice.Clear(bcolor);
@@ -569,7 +570,7 @@ namespace StereoStudio
             }
 
             // The controls overlay shows only while Y is held. ShowControls and HideControls check
-            // fcontrols, so holding Y does not overwrite pstate with State.Controls.
+            // controlsShown, so holding Y does not overwrite pstate with State.Controls.
             if (ckstate.IsKeyDown(Keys.Y) || cgstate.Buttons.Y == ButtonState.Pressed)
             {
                 ShowControls();
@@ -578,10 +579,10 @@ namespace StereoStudio
             { 
                 HideControls();
             }
-            // The clock - watch1 > 120 condition is grouped only with the gamepad test, by &&
-            // binding tighter than ||. So the 120-tick wait applies to the X button, and the X key
-            // toggles on every release.
-            if (IsKeyPushed(Keys.X) || (pgstate.Buttons.X == ButtonState.Pressed && cgstate.Buttons.X == ButtonState.Released) && clock - watch1 > 120)
+            // The clock - lastStereoToggle > 120 condition is grouped only with the gamepad test, by
+            // && binding tighter than ||. So the 120-tick wait applies to the X button, and the X
+            // key toggles on every release.
+            if (IsKeyPushed(Keys.X) || (pgstate.Buttons.X == ButtonState.Pressed && cgstate.Buttons.X == ButtonState.Released) && clock - lastStereoToggle > 120)
             {
                 if (cstate == State.Menu || cstate == State.Credits || cstate == State.Models)
                 {
@@ -594,34 +595,34 @@ namespace StereoStudio
                     {
                         Soundbox.Play("voice_off", 0.75f, 0.0f, 0.0f);
                     }
-                    watch1 = clock; 
+                    lastStereoToggle = clock; 
                 }
             }
             // Music toggles when the left shoulder is released, at most once every 30 ticks.
-            if (pgstate.Buttons.LeftShoulder == ButtonState.Pressed && cgstate.Buttons.LeftShoulder == ButtonState.Released && clock - watch2 > 30)
-            { ismusic = !ismusic; watch2 = clock; }
+            if (pgstate.Buttons.LeftShoulder == ButtonState.Pressed && cgstate.Buttons.LeftShoulder == ButtonState.Released && clock - lastMusicToggle > 30)
+            { ismusic = !ismusic; lastMusicToggle = clock; }
             // These are held-button adjustments applied every frame: the eye separation changes by
             // 0.2 per frame within 15..45, and the anaglyph intensity by 0.01 per frame within
             // 0.35..1.0. The D-pad is also used for menu moves, but this block runs only in the
             // models view.
             if (cstate == State.Models)
             {
-                if (cgstate.DPad.Left == ButtonState.Pressed) { telemetry.X -= 0.2f; telemetry.X = MathHelper.Clamp(telemetry.X, 15.0f, 45.0f); }
-                if (cgstate.DPad.Right == ButtonState.Pressed) { telemetry.X += 0.2f; telemetry.X = MathHelper.Clamp(telemetry.X, 15.0f, 45.0f); }
+                if (cgstate.DPad.Left == ButtonState.Pressed) { stereoSettings.X -= 0.2f; stereoSettings.X = MathHelper.Clamp(stereoSettings.X, 15.0f, 45.0f); }
+                if (cgstate.DPad.Right == ButtonState.Pressed) { stereoSettings.X += 0.2f; stereoSettings.X = MathHelper.Clamp(stereoSettings.X, 15.0f, 45.0f); }
 
                 if (cgstate.DPad.Up == ButtonState.Pressed) 
                 { 
-                    telemetry.Y += 0.01f; telemetry.Y = MathHelper.Clamp(telemetry.Y, 0.35f, 1.0f);
+                    stereoSettings.Y += 0.01f; stereoSettings.Y = MathHelper.Clamp(stereoSettings.Y, 0.35f, 1.0f);
                     // Saturation and Brightness are set again together with Intensity, so the
                     // three effect parameters always go out as a set.
-                    effect.Parameters["Intensity"].SetValue(telemetry.Y);
+                    effect.Parameters["Intensity"].SetValue(stereoSettings.Y);
                     effect.Parameters["Saturation"].SetValue(1);
                     effect.Parameters["Brightness"].SetValue(1);
                 }
                 if (cgstate.DPad.Down == ButtonState.Pressed) 
                 { 
-                    telemetry.Y -= 0.01f; telemetry.Y = MathHelper.Clamp(telemetry.Y, 0.35f, 1.0f);
-                    effect.Parameters["Intensity"].SetValue(telemetry.Y);
+                    stereoSettings.Y -= 0.01f; stereoSettings.Y = MathHelper.Clamp(stereoSettings.Y, 0.35f, 1.0f);
+                    effect.Parameters["Intensity"].SetValue(stereoSettings.Y);
                     effect.Parameters["Saturation"].SetValue(1);
                     effect.Parameters["Brightness"].SetValue(1);
                 }
@@ -681,11 +682,11 @@ namespace StereoStudio
         {
             if (cstate != State.Startup)
             {
-                if (fcontrols == false)
+                if (controlsShown == false)
                 {
                     pstate = cstate;
                     cstate = State.Controls;
-                    fcontrols = true;
+                    controlsShown = true;
                 }
             }
         }
@@ -694,10 +695,10 @@ namespace StereoStudio
         {
             if (cstate != State.Startup)
             {
-                if (fcontrols == true)
+                if (controlsShown == true)
                 {
                     cstate = pstate;
-                    fcontrols = false;
+                    controlsShown = false;
                 }
             }
         }

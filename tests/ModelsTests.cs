@@ -120,19 +120,19 @@ namespace StereoStudio.Tests
             Play play = new Play();
             play.ToModels()
                 .Hold(Buttons.DPadLeft, 80)
-                .Then(() => Assert.Equal(15f, play.Get<Vector2>("telemetry").X))
+                .Then(() => Assert.Equal(15f, play.Get<Vector2>("stereoSettings").X))
                 .Hold(Buttons.DPadRight, 10)
-                .Then(() => Assert.InRange(play.Get<Vector2>("telemetry").X, 16f, 45f))
+                .Then(() => Assert.InRange(play.Get<Vector2>("stereoSettings").X, 16f, 45f))
                 .Hold(Buttons.DPadUp, 15)
                 .Then(() =>
                 {
-                    Assert.Equal(1f, play.Get<Vector2>("telemetry").Y);
+                    Assert.Equal(1f, play.Get<Vector2>("stereoSettings").Y);
                     Assert.Equal(1f, play.Get<Effect>("effect").Parameters["Intensity"].GetValueSingle());
                 })
                 .Hold(Buttons.DPadDown, 70)
                 .Then(() =>
                 {
-                    Assert.Equal(0.35f, play.Get<Vector2>("telemetry").Y);
+                    Assert.Equal(0.35f, play.Get<Vector2>("stereoSettings").Y);
                     Assert.Equal(0.35f, play.Get<Effect>("effect").Parameters["Intensity"].GetValueSingle());
                 });
             Assert.True(play.Run());
