@@ -196,7 +196,7 @@ namespace StereoStudio
         /// </summary>
         void LoadModel(int index)
         {
-            rotation = new Vector2(0.0f, (float)Math.PI / 4);
+            rotation = new Vector2(0.0f, MathHelper.PiOver4);
 
             cmodel = models[index];
             // Each model needs a bone named exactly like its entry in modelnames, or this throws.
