@@ -65,13 +65,16 @@ namespace StereoStudio.Tests
             {
                 Guide.IsTrialMode = true;
                 Gamer.SignedIn.Clear();
+                // Disposing a game closes MonoGame's sound device for good while its sound system
+                // counts as started, and its pool of played sounds keeps the closed device's
+                // sources, which the next device hands out again. So the device stays open for the
+                // tests' next game, as for the program's one game.
+                FieldInfo sound = typeof(SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static);
+                sound.SetValue(null, Enum.ToObject(sound.FieldType, 0));
                 Studio.Dispose();
                 // MonoGame deletes a disposed game's GL context in the next game's loop, after its
                 // display is closed; the tests' next game must not.
                 ((List<IntPtr>)typeof(GraphicsDevice).GetField("_disposeContexts", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-                // It also closes the sound device for good; the next game opens it anew.
-                FieldInfo sound = typeof(SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static);
-                sound.SetValue(null, Enum.ToObject(sound.FieldType, 0));
             }
             return steps.Count == 0;
         }
