@@ -24,6 +24,7 @@ namespace StereoStudio.Tests
                     Assert.Equal(2, play.Get<int>("models.cindex"));
                     terminal.WaitFor("The demo version only features 3 models.");
                     terminal.Answer("2"); // Continue
+                    Assert.True(System.Threading.SpinWait.SpinUntil(() => !Guide.IsVisible, 5000)); // closed before the next offer
                 })
                 .Key(Keys.Back).Button(Buttons.B)
                 .Then(() => Assert.Equal(0, play.Get<int>("models.cindex")))
