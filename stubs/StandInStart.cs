@@ -3,7 +3,7 @@
 // Xbox 360 controller stand-in (VirtualGamePad) and runs the game. Program.Main keeps its lines.
 // Mesa's software driver keeps drawing the window at its first size (800x480) until a frame
 // buffer is bound again, which the start and controls screens never do: DisplayRefresh does it
-// once, in the first frame.
+// each frame, as the X server may take the window's new size after the first.
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
@@ -31,16 +31,20 @@ namespace StereoStudio
 
     class DisplayRefresh : DrawableGameComponent
     {
+        RenderTarget2D target;
+
         public DisplayRefresh(Game game) : base(game) { }
 
-        public override void Draw(GameTime gameTime)
+        protected override void LoadContent()
         {
-            using (RenderTarget2D target = new RenderTarget2D(GraphicsDevice, 1, 1))
-            {
-                GraphicsDevice.SetRenderTarget(target);
-                GraphicsDevice.SetRenderTarget(null);
-            }
-            Visible = false;
+            target = new RenderTarget2D(GraphicsDevice, 1, 1);
+        }
+
+        // Before the game draws: MonoGame clears the back buffer when it is bound again.
+        public override void Update(GameTime gameTime)
+        {
+            GraphicsDevice.SetRenderTarget(target);
+            GraphicsDevice.SetRenderTarget(null);
         }
     }
 }
